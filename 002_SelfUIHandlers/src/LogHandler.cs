@@ -11,7 +11,7 @@ namespace SelfUI.Handlers
     public static class LogHandler
     {
         private static readonly Logger logger = LogManager.GetCurrentClassLogger();
-        private static readonly TelegramBotClient bot = new TelegramBotClient("YOUR_TELEGRAM_BOT_TOKEN");
+        private static readonly Lazy<TelegramBotClient> bot = new Lazy<TelegramBotClient>(() => new TelegramBotClient("YOUR_TELEGRAM_BOT_TOKEN"));
         /// <summary>
         /// Every message goes to the file logger; with telegram true it also goes to a chat, which
         /// needs MainViewModel.Instance.Device to be set.
@@ -54,7 +54,7 @@ namespace SelfUI.Handlers
                 // Log returns without waiting for the send to finish.
                 Task.Run(async () =>
                 {
-                    await bot.SendTextMessageAsync(
+                    await bot.Value.SendMessage(
                         chatId: groupId,
                         text: messageText,
                         parseMode: ParseMode.Html// use to define message type html or markdown

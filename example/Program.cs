@@ -1,0 +1,60 @@
+using NLog;
+using NLog.Targets;
+using SelfUI.Enums;
+using SelfUI.Handlers;
+using SelfUI.Models;
+using SelfUI.ViewModel;
+using System;
+using System.Reflection;
+
+namespace Example
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            switch (args.Length > 0 ? args[0] : "")
+            {
+                case "log" when args.Length == 2:
+                    Log(args[1]);
+                    return 0;
+                default:
+                    Console.WriteLine("Kullanım: log TEXT");
+                    return 1;
+            }
+        }
+
+        private static void Log(string text)
+        {
+            MainViewModel.Instance.Device = new DeviceModel { DeviceName = "Kiosk 1", Group = GROUP_TYPES.FOTOMATIK };
+            LogHandler.Log(text);
+            LogHandler.Log(text, true);
+            Woven(nameof(Echo), text, 3);
+            Woven(nameof(Fail), text);
+            var file = LogManager.Configuration.FindTargetByName<FileTarget>("file");
+            Console.WriteLine("Log dosyası: " + file.FileName.Render(LogEventInfo.CreateNullEvent()));
+        }
+
+        // What Fody weaves into a method marked [LogAspect]: Init, OnEntry, then OnExit or OnException.
+        private static void Woven(string name, params object[] args)
+        {
+            var method = typeof(Program).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static);
+            var aspect = new LogAspect();
+            aspect.Init(null, method, args);
+            aspect.OnEntry();
+            try
+            {
+                method.Invoke(null, args);
+                aspect.OnExit();
+            }
+            catch (TargetInvocationException ex)
+            {
+                aspect.OnException(ex.InnerException);
+            }
+        }
+
+        private static string Echo(string text, int times) => string.Concat(System.Linq.Enumerable.Repeat(text, times));
+
+        private static void Fail(string text) => throw new InvalidOperationException("Başarısız: " + text);
+    }
+}
