@@ -1,3 +1,4 @@
+using Manager.DnpHandlers;
 using NLog;
 using NLog.Targets;
 using SelfUI.Enums;
@@ -5,6 +6,7 @@ using SelfUI.Handlers;
 using SelfUI.Models;
 using SelfUI.ViewModel;
 using System;
+using System.Linq;
 using System.Reflection;
 
 namespace Example
@@ -18,10 +20,20 @@ namespace Example
                 case "log" when args.Length == 2:
                     Log(args[1]);
                     return 0;
+                case "dnp" when args.Length >= 3:
+                    Show("Check", DnpHandler.Check());
+                    Show("Print", DnpHandler.Print(args[1], int.Parse(args[2]), args.Length > 3 && args[3] == "cut"));
+                    return 0;
                 default:
-                    Console.WriteLine("Kullanım: log TEXT");
+                    Console.WriteLine("Kullanım: log TEXT | dnp IMAGE COPIES [cut]");
                     return 1;
             }
+        }
+
+        private static void Show(string what, object result)
+        {
+            var properties = result.GetType().GetProperties().Select(p => $"{p.Name} = {p.GetValue(result)}");
+            Console.WriteLine($"{what}: {string.Join(", ", properties)}");
         }
 
         private static void Log(string text)
@@ -53,7 +65,7 @@ namespace Example
             }
         }
 
-        private static string Echo(string text, int times) => string.Concat(System.Linq.Enumerable.Repeat(text, times));
+        private static string Echo(string text, int times) => string.Concat(Enumerable.Repeat(text, times));
 
         private static void Fail(string text) => throw new InvalidOperationException("Başarısız: " + text);
     }

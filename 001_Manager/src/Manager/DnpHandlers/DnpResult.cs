@@ -1,0 +1,12 @@
+namespace Manager.DnpHandlers
+{
+    public class DnpResult
+    {
+        public bool Success { get; set; }
+        public string Code { get; set; }
+        public string Status { get; set; }
+        public string Message { get; set; }
+        public int Count { get; set; }
+        public int Port { get; set; }
+    }
+}
