@@ -1,3 +1,4 @@
+using Manager.ArduinoHandlers;
 using Manager.DnpHandlers;
 using NLog;
 using NLog.Targets;
@@ -24,8 +25,14 @@ namespace Example
                     Show("Check", DnpHandler.Check());
                     Show("Print", DnpHandler.Print(args[1], int.Parse(args[2]), args.Length > 3 && args[3] == "cut"));
                     return 0;
+                case "arduino":
+                    var pins = args.Skip(1).Select(a => a.Split('=')).Select(p => Tuple.Create(int.Parse(p[0]), int.Parse(p[1]))).ToList();
+                    Show("Search", ArduinoHandler.Search());
+                    Show("LoadHex", ArduinoHandler.LoadHex());
+                    Show("Send", ArduinoHandler.Send(pins));
+                    return 0;
                 default:
-                    Console.WriteLine("Kullanım: log TEXT | dnp IMAGE COPIES [cut]");
+                    Console.WriteLine("Kullanım: log TEXT | dnp IMAGE COPIES [cut] | arduino PIN=VALUE...");
                     return 1;
             }
         }

@@ -10,8 +10,6 @@ using System.Linq;
 using System.Reflection;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Tests
 {
     public class LogTests
