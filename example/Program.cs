@@ -1,4 +1,5 @@
 using Manager.ArduinoHandlers;
+using Manager.CameraHandlers;
 using Manager.DnpHandlers;
 using NLog;
 using NLog.Targets;
@@ -7,8 +8,11 @@ using SelfUI.Handlers;
 using SelfUI.Models;
 using SelfUI.ViewModel;
 using System;
+using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 
 namespace Example
 {
@@ -31,8 +35,24 @@ namespace Example
                     Show("LoadHex", ArduinoHandler.LoadHex());
                     Show("Send", ArduinoHandler.Send(pins));
                     return 0;
+                case "canon" when args.Length == 4:
+                    var canon = CanonCameraHandler.Instance;
+                    Show("Connect", canon.Connect());
+                    Show("SetIso", canon.SetIso(args[1]));
+                    Show("SetWhiteBalance", canon.SetWhiteBalance(args[2]));
+                    Show("SetExposureCompensation", canon.SetExposureCompensation(args[3]));
+                    Show("StartLiveView", canon.StartLiveView());
+                    Show("TakePhoto(af)", canon.TakePhoto(true));
+                    Show("TakePhoto", canon.TakePhoto(false));
+                    Show("Focus", canon.Focus());
+                    Show("StopLiveView", canon.StopLiveView());
+                    Show("Disconnect", canon.Disconnect());
+                    return 0;
+                case "logitech":
+                    Webcam();
+                    return 0;
                 default:
-                    Console.WriteLine("Kullanım: log TEXT | dnp IMAGE COPIES [cut] | arduino PIN=VALUE...");
+                    Console.WriteLine("Kullanım: log TEXT | dnp IMAGE COPIES [cut] | arduino PIN=VALUE... | canon ISO WHITEBALANCE EXPOSURE | logitech");
                     return 1;
             }
         }
@@ -41,6 +61,29 @@ namespace Example
         {
             var properties = result.GetType().GetProperties().Select(p => $"{p.Name} = {p.GetValue(result)}");
             Console.WriteLine($"{what}: {string.Join(", ", properties)}");
+        }
+
+        private static void Webcam()
+        {
+            var webcam = LogitechCameraHandler.Instance;
+            Show("Connect", webcam.Connect());
+            var frames = 0;
+            webcam.OnFrameReceived += frame => frames++;
+            Show("StartLiveView", webcam.StartLiveView());
+            Thread.Sleep(1000);
+            Console.WriteLine($"Frames in a second: {frames}");
+            var taken = new ManualResetEvent(false);
+            webcam.OnPhotoTaken += path =>
+            {
+                LogitechCameraHandler.RotateImageIfNeeded(path);
+                using (var photo = new Bitmap(path))
+                    Console.WriteLine($"Photo: {Path.GetFullPath(path)}, {photo.Width}x{photo.Height}");
+                taken.Set();
+            };
+            Show("TakePhoto", webcam.TakePhoto());
+            taken.WaitOne(5000);
+            Show("StopLiveView", webcam.StopLiveView());
+            Show("Disconnect", webcam.Disconnect());
         }
 
         private static void Log(string text)

@@ -4,6 +4,7 @@
 using AForge.Video;
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
 using System.Threading;
 
@@ -90,6 +91,7 @@ namespace AForge.Video.DirectShow
             _thread = new Thread(() =>
             {
                 var number = 0;
+                var clock = Stopwatch.StartNew();
                 do
                 {
                     using (var frame = new Bitmap(size.Width, size.Height))
@@ -98,7 +100,7 @@ namespace AForge.Video.DirectShow
                             graphics.Clear(Color.FromArgb(number++ % 256, 128, 64));
                         NewFrame?.Invoke(this, new NewFrameEventArgs(frame));
                     }
-                } while (!stop.WaitOne(33));
+                } while (!stop.WaitOne(Math.Max(0, 33 * number - (int)clock.ElapsedMilliseconds)));
                 Console.WriteLine($"{_name}: stopped");
             }) { IsBackground = true };
             _thread.Start();

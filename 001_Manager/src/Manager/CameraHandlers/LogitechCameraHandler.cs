@@ -113,7 +113,7 @@ namespace Manager.CameraHandlers
 
                         OnPhotoTaken?.Invoke(tempFilePath);
 
-                        _videoDevice.NewFrame -= photoHandler;
+                        ((VideoCaptureDevice)sender).NewFrame -= photoHandler;
                     }
                 };
                 _videoDevice.NewFrame += photoHandler;
