@@ -3,15 +3,20 @@ using Manager.CameraHandlers;
 using Manager.DnpHandlers;
 using NLog;
 using NLog.Targets;
+using Printer305Lib.Enums;
+using Printer305Lib.Interops;
+using Printer305Lib.Models;
 using SelfUI.Enums;
 using SelfUI.Handlers;
 using SelfUI.Models;
 using SelfUI.ViewModel;
 using System;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 
 namespace Example
@@ -51,8 +56,11 @@ namespace Example
                 case "logitech":
                     Webcam();
                     return 0;
+                case "ek305" when args.Length == 2:
+                    Ek305(args[1]);
+                    return 0;
                 default:
-                    Console.WriteLine("Kullanım: log TEXT | dnp IMAGE COPIES [cut] | arduino PIN=VALUE... | canon ISO WHITEBALANCE EXPOSURE | logitech");
+                    Console.WriteLine("Kullanım: log TEXT | dnp IMAGE COPIES [cut] | arduino PIN=VALUE... | canon ISO WHITEBALANCE EXPOSURE | logitech | ek305 IMAGE");
                     return 1;
             }
         }
@@ -84,6 +92,32 @@ namespace Example
             taken.WaitOne(5000);
             Show("StopLiveView", webcam.StopLiveView());
             Show("Disconnect", webcam.Disconnect());
+        }
+
+        private static void Ek305(string image)
+        {
+            EKUSB.EKInit();
+            var printer = new EKIDinfo();
+            int needed = 0, found = 0;
+            var search = EKUSB.EKSearchPrinters(ref printer, Marshal.SizeOf(typeof(EKIDinfo)), ref needed, ref found);
+            Console.WriteLine($"EKSearchPrinters: {(ErrorCode)search}, {found} yazıcı: {(PrinterName)printer.printerID} {printer.serialNo}");
+            using (var bitmap = new Bitmap(image))
+            {
+                var bits = bitmap.LockBits(new Rectangle(Point.Empty, bitmap.Size), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
+                var band = new EKBandImageParams { baseAddr = bits.Scan0, rowBytes = bits.Stride, bounds = new RECT { right = bitmap.Width, bottom = bitmap.Height } };
+                var settings = new EKPrinterParams { printPixel = new POINTS { x = (short)bitmap.Width, y = (short)bitmap.Height }, printCount = 1 };
+                var effects = new EKImageEffectParams();
+                var printed = new ManualResetEvent(false);
+                var error = -1;
+                PFNACBfunc callback = (dwErr, printFlag, usbNo, jid, copies) => { error = dwErr; printed.Set(); };
+                var sent = EKUSB.EKSendImagePrint(ref settings, ref band, ref effects, true, callback, 1, ref printer);
+                printed.WaitOne(5000);
+                bitmap.UnlockBits(bits);
+                Console.WriteLine($"EKSendImagePrint: {(ErrorCode)sent}, callback error {error}");
+            }
+            uint count = 0;
+            var total = EKUSB.EKGetTotalPrintCount(ref count, printer);
+            Console.WriteLine($"EKGetTotalPrintCount: {(ErrorCode)total}, {count}");
         }
 
         private static void Log(string text)

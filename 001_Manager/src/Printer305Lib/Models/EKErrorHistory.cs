@@ -1,0 +1,6 @@
+namespace Printer305Lib.Models
+{
+    public struct EKErrorHistory
+    {
+    }
+}

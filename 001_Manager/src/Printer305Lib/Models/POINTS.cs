@@ -1,0 +1,8 @@
+namespace Printer305Lib.Models
+{
+    public struct POINTS
+    {
+        public short x;
+        public short y;
+    }
+}
