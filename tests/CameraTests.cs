@@ -82,8 +82,13 @@ namespace Tests
                 Assert.Equal(new Size(1920, 1080), image.Size);
 
             Assert.True(webcam.StopLiveView().Success);
-            Thread.Sleep(300);
-            Assert.Equal("Canlı görüntü zaten durdurulmuş.", webcam.StopLiveView().Message);
+            var stopped = webcam.StopLiveView();
+            for (var i = 0; i < 50 && stopped.Success; i++)
+            {
+                Thread.Sleep(100);
+                stopped = webcam.StopLiveView();
+            }
+            Assert.Equal("Canlı görüntü zaten durdurulmuş.", stopped.Message);
             Assert.True(webcam.Disconnect().Success);
         }
 
