@@ -35,10 +35,10 @@ namespace ArduinoUploader
             var bytes = 0;
             foreach (var line in File.ReadAllLines(_options.FileName))
             {
-                if (line.Trim().Length == 0)
-                    continue;
                 // A record is ":LLAAAATT" + LL data bytes + a checksum that brings the sum of all its bytes to 0.
                 var record = line.Trim();
+                if (record.Length == 0)
+                    continue;
                 if (record[0] != ':' || record.Length < 11 || record.Length % 2 == 0)
                     throw new InvalidDataException("Bad HEX record: " + record);
                 var data = new byte[(record.Length - 1) / 2];

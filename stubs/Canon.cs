@@ -56,6 +56,7 @@ namespace CameraControl.Devices
         public PropertyValue IsoNumber { get; }
         public PropertyValue WhiteBalance { get; }
         public PropertyValue ExposureCompensation { get; }
+
         public void StartLiveView() => Say("live view on");
 
         public void StopLiveView() => Say("live view off");
