@@ -1,6 +1,6 @@
 // Stand-in for the Solid.Arduino library and the Arduino UNO it talks to over a serial port. The
 // board is simulated: it is attached on the port named by the variable ARDUINO_PORT (e.g. COM3)
-// and writes a line for each pin it sets.
+// and writes a line for each pin it sets; it has pins 0 to 19.
 using Solid.Arduino.Firmata;
 using System;
 using System.IO;
@@ -38,6 +38,8 @@ namespace Solid.Arduino
         {
             if (!BoardOn(PortName))
                 throw new IOException($"The port '{PortName}' does not exist.");
+            if (IsOpen)
+                throw new InvalidOperationException("The port is already open.");
             IsOpen = true;
         }
 
@@ -64,6 +66,8 @@ namespace Solid.Arduino
         {
             if (!_connection.IsOpen)
                 throw new InvalidOperationException("The connection is not open.");
+            if (pinNumber < 0 || pinNumber > 19)
+                throw new ArgumentOutOfRangeException(nameof(pinNumber), $"The UNO has no pin {pinNumber}.");
             Console.WriteLine($"Arduino {_connection.PortName}: pin {pinNumber} {what}");
         }
 

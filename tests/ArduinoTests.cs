@@ -51,12 +51,17 @@ namespace Tests
             Assert.Contains("Arduino COM3: pin 9 mode PwmOutput", board);
             Assert.Contains("Arduino COM3: pin 9 = 255", board);
             Assert.Contains("Arduino COM3: pin 10 = 0", board);
+
+            // A pin the board hasn't fails, and the port is closed again for the next send.
+            Assert.False(ArduinoHandler.Send(new List<Tuple<int, int>> { Tuple.Create(99, 1) }).Success);
+            Assert.True(ArduinoHandler.Send(new List<Tuple<int, int>> { Tuple.Create(9, 0) }).Success);
         }
 
         [Fact]
-        public void WithoutABoardSearchAndLoadHexFail()
+        public void WithoutABoardSearchLoadHexAndSendFail()
         {
             Assert.False(ArduinoHandler.Search().Success);
+            Assert.False(ArduinoHandler.Send(new List<Tuple<int, int>> { Tuple.Create(9, 255) }).Success);
 
             ArduinoHandler.ArduinoPort = "";
             var loadHex = ArduinoHandler.LoadHex();

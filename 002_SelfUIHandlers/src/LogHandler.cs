@@ -1,5 +1,6 @@
 using NLog;
 using System;
+using System.Net;
 using SelfUI.ViewModel;
 using Telegram.Bot;
 using System.Threading.Tasks;
@@ -48,7 +49,7 @@ namespace SelfUI.Handlers
                 // The text is sent with HTML parse mode, so these tags format it in the chat.
                 var messageText = $"<strong><strong> &#x1F4A5 INFORMATION &#x1F4A5 </strong></strong>\n" +
                 $"<strong>CIHAZ : {MainViewModel.Instance.Device.DeviceName} </strong >\n" +
-                $"<strong>MESAJ: {content} </strong >\n" +
+                $"<strong>MESAJ: {WebUtility.HtmlEncode(content)} </strong >\n" +
                 $"<strong>TARIH : {DateTime.Now.ToString()} </strong >\n\n";
 
                 // Log returns without waiting for the send to finish.

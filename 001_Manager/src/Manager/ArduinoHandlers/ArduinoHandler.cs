@@ -107,7 +107,7 @@ namespace Manager.ArduinoHandlers
             {
                 if (_connection == null)
                 {
-                    return new ArduinoResult { Success = true, Message = "" };
+                    return new ArduinoResult { Success = false, Message = "Arduino bağlantısı bulunamadı" };
                 }
                 _connection.Open();
                 using (var session = new ArduinoSession(_connection))
@@ -123,6 +123,7 @@ namespace Manager.ArduinoHandlers
             }
             catch (Exception ex)
             {
+                _connection.Close();
                 return new ArduinoResult { Success = false, Message = "Arduino Hata: " + ex.Message };
             }
         }

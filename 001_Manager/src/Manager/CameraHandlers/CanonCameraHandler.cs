@@ -4,6 +4,7 @@ using Canon.Eos.Framework;
 using Canon.Eos.Framework.Internal.SDK;
 using System;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using Accord;
 
@@ -116,8 +117,8 @@ namespace Manager.CameraHandlers
                 if (DeviceManager?.SelectedCameraDevice != null)
                 {
                     Edsdk.EdsCloseSession(DeviceManager.SelectedCameraDevice.AddressOf());
-                    Edsdk.EdsTerminateSDK();
                     Edsdk.EdsRelease(DeviceManager.SelectedCameraDevice.AddressOf());
+                    Edsdk.EdsTerminateSDK();
                     
                     DeviceManager.DisconnectCamera(DeviceManager.SelectedCameraDevice);
                     DeviceManager.CloseAll();
@@ -190,7 +191,7 @@ namespace Manager.CameraHandlers
 
         public static void RotateImageIfNeeded(string filePath)
         {
-            using (Bitmap originalBitmap = new Bitmap(filePath))
+            using (Bitmap originalBitmap = new Bitmap(new MemoryStream(File.ReadAllBytes(filePath))))
             {
                 if (originalBitmap.Width > originalBitmap.Height)
                     originalBitmap.RotateFlip(RotateFlipType.Rotate90FlipNone);

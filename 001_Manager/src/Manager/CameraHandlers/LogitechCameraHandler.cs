@@ -2,6 +2,7 @@ using AForge.Video;
 using AForge.Video.DirectShow;
 using System;
 using System.Drawing;
+using System.IO;
 
 namespace Manager.CameraHandlers
 {
@@ -12,6 +13,7 @@ namespace Manager.CameraHandlers
 
         private VideoCaptureDevice _videoDevice;
         private FilterInfoCollection _videoDevices;
+        private NewFrameEventHandler _frameHandler;
 
         public event Action<Bitmap> OnFrameReceived;
         public event Action<string> OnPhotoTaken;
@@ -70,13 +72,15 @@ namespace Manager.CameraHandlers
 
             try
             {
-                _videoDevice.NewFrame += (sender, eventArgs) =>
+                _videoDevice.NewFrame -= _frameHandler;
+                _frameHandler = (sender, eventArgs) =>
                 {
                     using (Bitmap frame = (Bitmap)eventArgs.Frame.Clone())
                     {
                         OnFrameReceived?.Invoke(frame);
                     }
                 };
+                _videoDevice.NewFrame += _frameHandler;
                 _videoDevice.Start();
                 return new CameraHandlerResult { Success = true, Data = null, Message = "Canlı görüntü başlatıldı." };
             }
@@ -127,7 +131,7 @@ namespace Manager.CameraHandlers
 
         public static void RotateImageIfNeeded(string filePath)
         {
-            using (Bitmap originalBitmap = new Bitmap(filePath))
+            using (Bitmap originalBitmap = new Bitmap(new MemoryStream(File.ReadAllBytes(filePath))))
             {
                 if (originalBitmap.Width > originalBitmap.Height)
                     originalBitmap.RotateFlip(RotateFlipType.Rotate90FlipNone);
