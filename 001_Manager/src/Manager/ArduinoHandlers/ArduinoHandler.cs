@@ -17,8 +17,8 @@ namespace Manager.ArduinoHandlers
         public static ArduinoResult Search()
         {
             int DenemeSayisi = 0;
-            int DW__ = 3;
-            while (DenemeSayisi < DW__)
+            int MaxDenemeSayisi = 3;
+            while (DenemeSayisi < MaxDenemeSayisi)
             {
                 try
                 {
@@ -26,7 +26,7 @@ namespace Manager.ArduinoHandlers
                     if (_connection == null)
                     {
                         DenemeSayisi++;
-                        if (DenemeSayisi < DW__)
+                        if (DenemeSayisi < MaxDenemeSayisi)
                         {
                             continue;
                         }
@@ -40,7 +40,7 @@ namespace Manager.ArduinoHandlers
                 catch (Exception)
                 {
                     DenemeSayisi++;
-                    if (DenemeSayisi < DW__)
+                    if (DenemeSayisi < MaxDenemeSayisi)
                     {
                         continue;
                     }
@@ -57,7 +57,6 @@ namespace Manager.ArduinoHandlers
                     foreach (ManagementBaseObject mo in searcher.Get())
                     {
                         string name = mo["Name"]?.ToString();
-                        string deviceId = mo["DeviceID"]?.ToString();
 
                         if (!string.IsNullOrEmpty(name) && name.Contains("CH340"))
                         {
@@ -91,8 +90,7 @@ namespace Manager.ArduinoHandlers
                     PortName = ArduinoPort,
                     ArduinoModel = ArduinoModel.UnoR3
                 };
-                var lol1 = new ArduinoSketchUploader(options);
-                lol1.UploadSketch();
+                new ArduinoSketchUploader(options).UploadSketch();
                 return new ArduinoResult { Success = true, Message = "" };
             }
             catch (Exception ex)
