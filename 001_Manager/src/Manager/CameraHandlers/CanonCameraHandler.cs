@@ -42,11 +42,11 @@ namespace Manager.CameraHandlers
         {
             try
             {
-                foreach (var valueKeyIso in DeviceManager.SelectedCameraDevice.WhiteBalance.Values)
+                foreach (var valueKeyWhiteBalance in DeviceManager.SelectedCameraDevice.WhiteBalance.Values)
                 {
-                    if (valueKeyIso == value)
+                    if (valueKeyWhiteBalance == value)
                     {
-                        DeviceManager.SelectedCameraDevice.WhiteBalance.SetValue(valueKeyIso);
+                        DeviceManager.SelectedCameraDevice.WhiteBalance.SetValue(valueKeyWhiteBalance);
                         return new CameraHandlerResult { Success = true, Message = "", Data = null };
                     }
                 }
@@ -61,11 +61,11 @@ namespace Manager.CameraHandlers
         {
             try
             {
-                foreach (var valueKeyIso in DeviceManager.SelectedCameraDevice.ExposureCompensation.Values)
+                foreach (var valueKeyExposureCompensation in DeviceManager.SelectedCameraDevice.ExposureCompensation.Values)
                 {
-                    if (valueKeyIso == value)
+                    if (valueKeyExposureCompensation == value)
                     {
-                        DeviceManager.SelectedCameraDevice.ExposureCompensation.SetValue(valueKeyIso);
+                        DeviceManager.SelectedCameraDevice.ExposureCompensation.SetValue(valueKeyExposureCompensation);
                         return new CameraHandlerResult { Success = true, Message = "", Data = null };
                     }
                 }
@@ -91,11 +91,11 @@ namespace Manager.CameraHandlers
                 {
                     if (DeviceManager.ConnectedDevices.Count() > 0)
                     {
-                        foreach (var Kamera09 in DeviceManager.ConnectedDevices)
+                        foreach (var Kamera in DeviceManager.ConnectedDevices)
                         {
-                            if (Kamera09.DisplayName.ToLower().Contains("canon"))
+                            if (Kamera.DisplayName.ToLower().Contains("canon"))
                             {
-                                DeviceManager.SelectedCameraDevice = Kamera09;
+                                DeviceManager.SelectedCameraDevice = Kamera;
                                 break;
                             }
                         }
