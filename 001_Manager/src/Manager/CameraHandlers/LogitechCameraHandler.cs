@@ -107,21 +107,21 @@ namespace Manager.CameraHandlers
 
             try
             {
-                string tempFilePath = $"photo_{DateTime.Now:yyyyMMddHHmmss}.jpg";
+                string photoFilePath = $"photo_{DateTime.Now:yyyyMMddHHmmss}.jpg";
                 NewFrameEventHandler photoHandler = null;
                 photoHandler = (sender, eventArgs) =>
                 {
                     using (Bitmap photo = (Bitmap)eventArgs.Frame.Clone())
                     {
-                        photo.Save(tempFilePath);
+                        photo.Save(photoFilePath);
 
-                        OnPhotoTaken?.Invoke(tempFilePath);
+                        OnPhotoTaken?.Invoke(photoFilePath);
 
                         ((VideoCaptureDevice)sender).NewFrame -= photoHandler;
                     }
                 };
                 _videoDevice.NewFrame += photoHandler;
-                return new CameraHandlerResult { Success = true, Data = tempFilePath, Message = "Fotoğraf çekildi." };
+                return new CameraHandlerResult { Success = true, Data = photoFilePath, Message = "Fotoğraf çekildi." };
             }
             catch (Exception ex)
             {
